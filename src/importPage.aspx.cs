@@ -110,7 +110,7 @@ namespace testEditor
         {
             ZipInputStream s = new ZipInputStream(File.OpenRead(zipPath));
             string baseDir = Path.GetFullPath(zipPath.Substring(0, zipPath.LastIndexOf("\\")));
-            string basePrefix = baseDir.EndsWith("\\") ? baseDir : baseDir + "\\";
+            string basePrefix = baseDir.EndsWith(Path.DirectorySeparatorChar.ToString()) ? baseDir : baseDir + Path.DirectorySeparatorChar;
             ZipEntry entry;
             while ((entry = s.GetNextEntry()) != null)
             {

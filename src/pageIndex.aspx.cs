@@ -55,7 +55,7 @@ namespace testEditor
 				lblIndex.Text="<table border=\"0\" cellspacing=\"0\" cellpadding=\"5\" width=\"100%\">";
 				for(int i=0; i<paths.Length; i++)
 				{
-					string subfolder=paths[i].Substring(paths[i].LastIndexOf("\\")+1);
+					string subfolder=Path.GetFileName(paths[i]);
 					//checking if the folder is a lo or not, by filtering some folders
 					if(!subfolder.ToLower().Equals("flash") &&
 					   !subfolder.ToLower().Equals("image") &&
