@@ -130,11 +130,11 @@ namespace testEditor
 		private bool isInsideFolder(string baseDir, string path)
 		{
 			string fullBase = Path.GetFullPath(baseDir);
-			if(!fullBase.EndsWith("\\"))
-				fullBase += "\\";
+			if(!fullBase.EndsWith(Path.DirectorySeparatorChar.ToString()))
+				fullBase += Path.DirectorySeparatorChar;
 			string fullPath = Path.GetFullPath(path);
-			if(!fullPath.EndsWith("\\") && fullPath.Length == fullBase.Length - 1)
-				fullPath += "\\";
+			if(!fullPath.EndsWith(Path.DirectorySeparatorChar.ToString()) && fullPath.Length == fullBase.Length - 1)
+				fullPath += Path.DirectorySeparatorChar;
 			return fullPath.StartsWith(fullBase, StringComparison.OrdinalIgnoreCase);
 		}
 
@@ -205,8 +205,8 @@ namespace testEditor
 					fileName = path + "\\index.htm";
 				Trace.Write("Button Save:file path",path);
 				Trace.Write("Button Save:file name",fileName);
-				//have to replace again any "/" with "\\"
-				string userfileDir = usrPath.Replace("/","\\");
+				//have to replace again any "/" with the path separator
+				string userfileDir = usrPath.Replace('/', Path.DirectorySeparatorChar);
 				
 				//serverDirRoot must equal path without ap.physicalappname
 				//nor userfiles until the userfileDir is reached
@@ -422,6 +422,8 @@ namespace testEditor
 				metaEditorNewAddress += "&freturn=" + Session["metaWritePath"] + "&name=" + loVarName +"&relation=" +varRel;
 				Hlmeta.NavigateUrl=metaEditorAddress;
 				Hlmeta.Target="_blank";
+				Hlmetanew.NavigateUrl=metaEditorNewAddress;
+				Hlmetanew.Target="_blank";
 			}
 			
 			//end of check if the meta path exists
@@ -513,7 +515,7 @@ namespace testEditor
 				else
 					dif = DateTime.Now.Subtract(creationTime);
 				//if it has taken more than 15 minutes, return not lock and delete the file
-				if(dif.Minutes>=15)
+				if(dif.TotalMinutes>=15)
 				{
 					File.Delete(lockfile);
 					return false;
@@ -878,7 +880,7 @@ namespace testEditor
 				{
 					TimeSpan dif = DateTime.Now.Subtract(File.GetLastWriteTime(lockfile));
 					//if it has taken more than 15 minutes, take over the lock
-					if(dif.Minutes>=15)
+					if(dif.TotalMinutes>=15)
 					{
 						//set a new lock time
 						StreamWriter swa=null;

@@ -126,14 +126,14 @@ namespace testEditor.Tests
 		// posts the last page's form: its hidden fields, the given fields and the clicked button
 		public HttpResponseMessage Click(string button, params (string name, string value)[] fields)
 		{
-			var form = Hidden().Concat(fields).Append((button, "x")).Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2));
+			var form = Hidden().Concat(fields).Append((button, "1")).Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2));
 			return Send(new HttpRequestMessage(HttpMethod.Post, Url) { Content = new FormUrlEncodedContent(form) });
 		}
 
 		public HttpResponseMessage Upload(string button, string fileField, string fileName, byte[] file, params (string name, string value)[] fields)
 		{
 			var form = new MultipartFormDataContent();
-			foreach (var (name, value) in Hidden().Concat(fields).Append((button, "x")))
+			foreach (var (name, value) in Hidden().Concat(fields).Append((button, "1")))
 				form.Add(new StringContent(value), name);
 			form.Add(new ByteArrayContent(file), fileField, fileName);
 			return Send(new HttpRequestMessage(HttpMethod.Post, Url) { Content = form });
