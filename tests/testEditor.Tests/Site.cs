@@ -55,7 +55,9 @@ namespace testEditor.Tests
 					if (http.GetAsync(BaseUrl + "default.aspx").Result.StatusCode == HttpStatusCode.OK)
 						break;
 				}
-				catch (AggregateException) when (i < 120) { }
+				catch (AggregateException) { }
+				if (i == 120 || host.HasExited)
+					throw new Exception("the site did not start");
 				Thread.Sleep(1000);
 			}
 		}
