@@ -167,6 +167,13 @@ namespace testEditor
 			if(!isInsideFolder(Request.PhysicalApplicationPath + "UserFiles\\", Request.PhysicalApplicationPath + "UserFiles\\" + loName) ||
 			   !isInsideFolder(Request.PhysicalApplicationPath + "variants\\", Request.PhysicalApplicationPath + "variants\\" + loName))
 				return;
+			//save nothing while somebody else holds the lock
+			if(isLocked(Request.PhysicalApplicationPath + "UserFiles\\" + loName + "\\currentlo.lock"))
+			{
+				lblMsg.Text="This LO \"" + loName +"\" is being edited by somebody else. Please try later.";
+				lblMsg.Visible=true;
+				return;
+			}
 			if(Request["title"] != null)
 				Trace.Write("Button Save click:Request value",Request["title"]);
 				//path to get index.htm file inside UserFiles folder
@@ -247,6 +254,7 @@ namespace testEditor
 					if(File.Exists(lockfile))
 						File.Delete(lockfile);
 					//save as new variants if lo already got published
+					getVariantNum(loName);
 					saveAsOldVariant(loName);
 					if(Session["varNum"] != null)
 						Trace.Write("Button Save click:Session var",Session["varNum"].ToString());
@@ -536,7 +544,8 @@ namespace testEditor
 					}
 					finally
 					{
-						sr.Close();
+						if(sr != null)
+							sr.Close();
 					}
 					//if it was set by this ip, return false, otherwise return true
 					if(ip.Equals(Request.UserHostAddress))
@@ -593,7 +602,8 @@ namespace testEditor
 			}
 			finally
 			{
-				sr.Close();
+				if(sr != null)
+					sr.Close();
 			}
 			//adding timer to warn the user before the lock expires
 			setTimer();
@@ -867,7 +877,8 @@ namespace testEditor
 				}
 				finally
 				{
-					sr.Close();
+					if(sr != null)
+						sr.Close();
 				}
 				//if it was set by this ip, update its datetime and return nothing
 				if(ip.Equals(Request.UserHostAddress))

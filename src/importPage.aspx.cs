@@ -68,17 +68,22 @@ namespace testEditor
                 }
                 else
                 {
-                    loName = replaceSpace(fileName.Substring(0, fileName.IndexOf(".")));
+                    loName = replaceSpace(fileName.Split('.')[0]);
                     uploadFolder += loName;
                 }
-                if (Directory.Exists(uploadFolder))
+                // the LO folder must stay inside the upload folder
+                if (!utilities.isInsideFolder(Path.GetFullPath(Request.PhysicalApplicationPath + "UserFiles\\"), uploadFolder))
+                {
+                    lblErrMsg.Text = "The LO name \"" + loName + "\" is not valid. Please use a different name";
+                }
+                else if (Directory.Exists(uploadFolder))
                 {
                     lblErrMsg.Text = "The LO with the same name \"" + uploadFolder.Substring(uploadFolder.LastIndexOf("\\") + 1) + "\" already exists. Please use a different name";
                 }
                 else
                 {
                     Directory.CreateDirectory(uploadFolder);
-                    savePath = uploadFolder + "\\" + loName + fileName.Substring(fileName.IndexOf("."));                    
+                    savePath = uploadFolder + "\\" + loName + fileName.Substring(fileName.Split('.')[0].Length);                    
                     try
                     {
                         // save the file to server
@@ -99,6 +104,9 @@ namespace testEditor
                     }
                     catch (Exception exp)
                     {
+                        // remove the new folder so that the import can be tried again
+                        Directory.Delete(uploadFolder, true);
+
                         // display message on error
                         lblErrMsg.Text = "An error occurred while saving this file to server, please try again. <Br>Message: " + exp.Message;
                     }

@@ -13,15 +13,18 @@ namespace testEditor
         /// <summary>
         /// 默认图片开始路径为服务器根目录
         /// </summary>
+        [ThreadStatic]
         protected static string appPath = "";
         /// <summary>
         /// 默认服务器根目录为空字符串
         /// </summary>
+        [ThreadStatic]
         protected static string serverRoot = "";
 
         /// <summary>
         /// 默认的图片粘贴目标文件夹
         /// </summary>
+        [ThreadStatic]
         protected static string copyPath = "";
 
         protected const string IMGPATTERN = "(?<starttag><img[^>]*)src\\s*=\\s*(?:\"|')?(?<imgsrc>[^\"']*)(?:\"|')?(?<endtag>[^>]*>)";
@@ -236,7 +239,7 @@ namespace testEditor
             string resultStr = "";
 
             int i = m.Groups["imgsrc"].Value.IndexOf(appPath);
-            if (i < 0)
+            if (i != 0)
             {
                 string linkStr = m.Groups["imgsrc"].Value;
                 if (linkStr.StartsWith(serverFilePath))
@@ -266,7 +269,9 @@ namespace testEditor
         {
             string oldPlace = serverRoot + currLink.Replace("/", "\\");
             string newPlace = serverRoot + copyPath.Replace("/", "\\") + currLink.Substring(currLink.LastIndexOf("/") + 1);
-            File.Copy(oldPlace, newPlace, true);
+            //copy only files that lie inside the user files folder
+            if (Path.GetFullPath(oldPlace).StartsWith(Path.GetFullPath(serverRoot + ConfigurationSettings.AppSettings["FCKeditor:UserFilesPath"].Replace("/", "\\")), StringComparison.OrdinalIgnoreCase))
+                File.Copy(oldPlace, newPlace, true);
         }
 
         /// <summary>
@@ -280,7 +285,7 @@ namespace testEditor
             string resultStr = "";
 
             int i = m.Groups["flashsrc"].Value.IndexOf(appPath);
-            if (i < 0)
+            if (i != 0)
             {
                 addString = m.Groups["flashsrc"].Value;
             }
@@ -306,7 +311,7 @@ namespace testEditor
             string resultStr = "";
 
             int i = m.Groups["embedsrc"].Value.IndexOf(appPath);
-            if (i < 0)
+            if (i != 0)
             {
                 string linkStr = m.Groups["embedsrc"].Value;
                 if (linkStr.StartsWith(serverFilePath))
@@ -342,7 +347,7 @@ namespace testEditor
             string resultStr = "";
 
             int i = m.Groups["linksrc"].Value.IndexOf(appPath);
-            if (i < 0)
+            if (i != 0)
             {
                 string linkStr = m.Groups["linksrc"].Value;
                 if (linkStr.StartsWith(serverFilePath))

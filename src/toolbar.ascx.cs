@@ -158,7 +158,7 @@ namespace testEditor
             //创建下载文件
             string variantsRoot = System.IO.Path.GetFullPath(Request.PhysicalApplicationPath + "variants\\");
             string Path = Request.PhysicalApplicationPath + "variants\\" + title + "\\" + title + "_v" + varNum + ".zip";
-            if (String.Compare(System.IO.Path.GetFullPath(Path), 0, variantsRoot, 0, variantsRoot.Length, true) != 0)
+            if (String.Compare(System.IO.Path.GetFullPath(Path), 0, variantsRoot, 0, variantsRoot.Length, true) != 0 || !File.Exists(Path))
             {
                 Response.Write("The requested learning object could not be found, please select your learning object again");
                 return;

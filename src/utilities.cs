@@ -57,7 +57,7 @@ namespace testEditor
             s.Close();
         }
 
-        private static bool isInsideFolder(string rootPath, string targetPath)
+        internal static bool isInsideFolder(string rootPath, string targetPath)
         {
             string fullPath = Path.GetFullPath(targetPath);
             return fullPath.Length > rootPath.Length

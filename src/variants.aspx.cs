@@ -32,7 +32,7 @@ namespace testEditor
         {
             string logfile;
             logfile = Request.PhysicalApplicationPath + "variants\\" + loname + "\\changes.log";
-            if (File.Exists(logfile))
+            if (utilities.isInsideFolder(Path.GetFullPath(Request.PhysicalApplicationPath + "variants\\"), logfile) && File.Exists(logfile))
             {
                 
                 //read in from lines, splitting on tab.
@@ -75,11 +75,11 @@ namespace testEditor
                     DateTime ld = DateTime.Parse(linearr[0],culture);
                     string datestr = ld.Day.ToString() + "/" + ld.Month.ToString() + "/" + ld.Year.ToString() + " " + ld.ToShortTimeString();
                     
-                    divVariantList.InnerHtml = divVariantList.InnerHtml + "<tr><td>" + datestr + "</td><td><a href=\"LOedit.aspx?title=" + linearr[1] + "&action=view&var=" + linearr[2] + "\">" + linearr[1] + "</a></td><td>"  + linearr[3] + "</td><td>";
+                    divVariantList.InnerHtml = divVariantList.InnerHtml + "<tr><td>" + datestr + "</td><td><a href=\"LOedit.aspx?title=" + HttpUtility.HtmlEncode(linearr[1]) + "&action=view&var=" + linearr[2] + "\">" + HttpUtility.HtmlEncode(linearr[1]) + "</a></td><td>"  + HttpUtility.HtmlEncode(linearr[3]) + "</td><td>";
                     if (linearr[4].ToLower().Equals("noa"))
                         divVariantList.InnerHtml = divVariantList.InnerHtml + "</td></tr>";
                     else
-                        divVariantList.InnerHtml = divVariantList.InnerHtml  + linearr[4] + " changes " + istest + "</td></tr>";
+                        divVariantList.InnerHtml = divVariantList.InnerHtml  + HttpUtility.HtmlEncode(linearr[4]) + " changes " + istest + "</td></tr>";
 
                 }
                 divVariantList.InnerHtml = divVariantList.InnerHtml + "</table>";

@@ -10,8 +10,10 @@ namespace testEditor.Tests
 		readonly Site site;
 		public ImportTests(Site site) { this.site = site; }
 
+		const string Aspx = "<%@ Page Language=\"C#\" %><%= 6*7 %>";
+
 		static byte[] Lo() => Site.Zip(("index.htm", "<html><body><img src=\"pics/a.gif\"></body></html>"),
-			("pics/a.gif", "GIF89a"), ("sub/page.htm", "<p>sub</p>"));
+			("pics/a.gif", "GIF89a"), ("sub/page.htm", "<p>sub</p>"), ("page.aspx", Aspx));
 
 		[Fact]
 		public void ImportWithTitleUnzipsKeepsFirstVersionAndLogsIt()
@@ -29,6 +31,8 @@ namespace testEditor.Tests
 			string[] log = File.ReadAllLines(Path.Combine(site.Root, "variants", name, "changes.log"));
 			Assert.Single(log);
 			Assert.Equal(new[] { name, "1", "first version created", "noa", "127.0.0.1" }, log[0].Split('\t')[1..]);
+			b.Get("UserFiles/" + name + "/page.aspx");
+			Assert.Equal(Aspx, b.Html);
 		}
 
 		[Fact]
@@ -43,7 +47,7 @@ namespace testEditor.Tests
 		}
 
 		[Fact]
-		public void SecondImportUnderTheSameNameIsRefused()
+		public void ImportUnderATakenNameOrOutsideUserFilesIsRefused()
 		{
 			string name = "dup" + Guid.NewGuid().ToString("N").Substring(0, 8);
 			var b = site.NewBrowser();
@@ -56,6 +60,9 @@ namespace testEditor.Tests
 			Assert.Equal(before, File.ReadAllText(log));
 			Assert.False(File.Exists(Path.Combine(site.Root, "variants", name, name + "_v2.zip")));
 			Assert.Contains("pics/a.gif", File.ReadAllText(Path.Combine(site.Root, "UserFiles", name, "index.htm")));
+			b.Import("../" + name + "x", "c.zip", Lo());
+			Assert.Contains("is not valid", b.Html);
+			Assert.False(Directory.Exists(Path.Combine(site.Root, name + "x")));
 		}
 
 		[Fact]

@@ -62,11 +62,14 @@ namespace testEditor.Tests
 		public void ViewVersionUnzipsItIntoTemlo()
 		{
 			var b = site.NewBrowser();
-			string lo = Import(b);
+			const string aspx = "<%@ Page Language=\"C#\" %><%= 6*7 %>";
+			string lo = Import(b, ("index.htm", Page), ("page.aspx", aspx));
 			File.WriteAllText(Lo(lo, "index.htm"), "changed");
 			b.Get("LOedit.aspx?title=" + lo + "&action=view&var=1");
 			Assert.Contains("src=\"/variants/" + lo + "/templo/" + lo + "_v1/index.htm\"", b.Html);
 			Assert.Equal(Page, File.ReadAllText(Path.Combine(site.Root, "variants", lo, "templo", lo + "_v1", "index.htm")));
+			b.Get("variants/" + lo + "/templo/" + lo + "_v1/page.aspx");
+			Assert.Equal(aspx, b.Html);
 		}
 
 		[Fact]
@@ -98,7 +101,7 @@ namespace testEditor.Tests
 		}
 
 		[Fact]
-		public void SaveNeedsSummaryAndChangeType()
+		public void SaveNeedsSummaryChangeTypeAndTheLock()
 		{
 			var b = site.NewBrowser();
 			string lo = Import(b);
@@ -109,6 +112,11 @@ namespace testEditor.Tests
 			b.Html = edit;
 			b.Click("BtnSave", ("FCKeditor1", "<p>new</p>"), ("TextBoxSummary", "sum"));
 			Assert.Contains("Please choose minor or major changes", b.Html);
+			b.Html = edit;
+			File.WriteAllText(Lo(lo, "currentlo.lock"), "10.0.0.9\n");
+			b.Click("BtnSave", ("FCKeditor1", "<p>new</p>"), ("TextBoxSummary", "sum"), ("changeType", "RadioBtnMinor"));
+			Assert.Contains("is being edited by somebody else", b.Html);
+			Assert.Equal("10.0.0.9", File.ReadAllText(Lo(lo, "currentlo.lock")).Trim());
 			Assert.Equal(Page, File.ReadAllText(Lo(lo, "index.htm")));
 			Assert.False(File.Exists(Path.Combine(site.Root, "variants", lo, lo + "_v2.zip")));
 			Assert.Single(File.ReadAllLines(Path.Combine(site.Root, "variants", lo, "changes.log")));
@@ -121,18 +129,28 @@ namespace testEditor.Tests
 			string lo = Import(b);
 			Directory.CreateDirectory(Path.Combine(site.Root, "UserFiles", "Image"));
 			File.WriteAllText(Path.Combine(site.Root, "UserFiles", "Image", "pic.gif"), "GIF89aPIC");
+			File.WriteAllText(Path.Combine(site.Root, "outside.gif"), "GIF89aOUT");
 			b.Get("LOedit.aspx?title=" + lo + "&action=edit");
-			string html = Editor(b.Html).Replace("<embed src=\"/UserFiles/" + lo + "/anim.swf\"></embed>", "<img src=\"/UserFiles/Image/pic.gif\"><embed src=\"x.swf\"></embed>");
+			string edit = b.Html;
+			string html = Editor(b.Html).Replace("<embed src=\"/UserFiles/" + lo + "/anim.swf\"></embed>", "<img src=\"/UserFiles/Image/pic.gif\"><img src=\"/UserFiles/Image/../../outside.gif\"><embed src=\"x.swf\"></embed>");
 			b.Click("BtnSave", ("FCKeditor1", html), ("TextBoxSummary", "new picture"), ("changeType", "RadioBtnMajor"));
 			Assert.Equal("/LOedit.aspx?title=" + lo + "&action=view", b.Location);
 			string saved = File.ReadAllText(Lo(lo, "index.htm"));
-			Assert.StartsWith("<html><body><img src=\"pics/a.gif\"><img src=\"pic.gif\"><object ", saved);
+			Assert.StartsWith("<html><body><img src=\"pics/a.gif\"><img src=\"pic.gif\"><img src=\"outside.gif\"><object ", saved);
+			Assert.False(File.Exists(Lo(lo, "outside.gif")));
 			Assert.EndsWith("<param name=\"movie\" value=\"x.swf\" /><embed src=\"x.swf\"></embed></object></body></html>", saved);
 			Assert.Equal("GIF89aPIC", File.ReadAllText(Lo(lo, "pic.gif")));
 			Assert.False(File.Exists(Lo(lo, "currentlo.lock")));
 			Assert.True(File.Exists(Path.Combine(site.Root, "variants", lo, lo + "_v2.zip")));
 			string[] log = File.ReadAllLines(Path.Combine(site.Root, "variants", lo, "changes.log"));
 			Assert.Equal(new[] { lo, "2", "new picture", "major", "127.0.0.1" }, log[1].Split('\t')[1..]);
+			// a save after the session has ended still keeps the next version
+			var later = site.NewBrowser();
+			later.Url = "LOedit.aspx?title=" + lo + "&action=edit";
+			later.Html = edit;
+			later.Click("BtnSave", ("FCKeditor1", "<p>later</p>"), ("TextBoxSummary", "later"), ("changeType", "RadioBtnMinor"));
+			Assert.True(File.Exists(Path.Combine(site.Root, "variants", lo, lo + "_v3.zip")));
+			Assert.Equal("3", File.ReadAllLines(Path.Combine(site.Root, "variants", lo, "changes.log"))[2].Split('\t')[2]);
 		}
 
 		[Fact]
@@ -149,7 +167,7 @@ namespace testEditor.Tests
 		}
 
 		[Fact]
-		public void LockButtonKeepsOrCreatesThisAddressLock()
+		public void LockButtonKeepsCreatesOrTakesOverTheLock()
 		{
 			var b = site.NewBrowser();
 			string lo = Import(b);
@@ -163,6 +181,11 @@ namespace testEditor.Tests
 			b.Click("ImgBtnLock.x", ("ImgBtnLock.y", "1"));
 			Assert.Equal("127.0.0.1", File.ReadAllText(Lo(lo, "currentlo.lock")).Trim());
 			Assert.Contains("window.setTimeout('alert(", b.Html);
+			File.WriteAllText(Lo(lo, "currentlo.lock"), "10.0.0.9\n");
+			File.SetLastWriteTime(Lo(lo, "currentlo.lock"), DateTime.Now.AddMinutes(-65));
+			b.Html = edit;
+			b.Click("ImgBtnLock.x", ("ImgBtnLock.y", "1"));
+			Assert.Equal("127.0.0.1", File.ReadAllText(Lo(lo, "currentlo.lock")).Trim());
 		}
 	}
 }

@@ -34,13 +34,13 @@ namespace testEditor.Tests
 		{
 			var b = site.NewBrowser();
 			string lo = Import(b);
-			Save(b, lo, "small fix", "RadioBtnMinor");
+			Save(b, lo, "small <b>fix</b>", "RadioBtnMinor");
 			Save(b, lo, "new part", "RadioBtnMajor");
 			b.Get("variants.aspx?title=" + lo + "&action=showvariants");
 			var rows = Regex.Matches(b.Html, "<tr><td>([^<]*)</td><td><a href=\"([^\"]*)\">" + lo + "</a></td><td>([^<]*)</td><td>([^<]*)</td></tr>");
 			Assert.Equal(3, rows.Count);
 			string today = DateTime.Now.Day + "/" + DateTime.Now.Month + "/" + DateTime.Now.Year + " ";
-			string[] summaries = { "new part", "small fix", "first version created" };
+			string[] summaries = { "new part", "small &lt;b&gt;fix&lt;/b&gt;", "first version created" };
 			string[] changes = { "major changes (current version)", "minor changes ", "" };
 			for (int i = 0; i < 3; i++)
 			{
@@ -49,6 +49,10 @@ namespace testEditor.Tests
 				Assert.Equal(summaries[i], rows[i].Groups[3].Value);
 				Assert.Equal(changes[i], rows[i].Groups[4].Value);
 			}
+			Directory.CreateDirectory(Path.Combine(site.Root, "out" + lo));
+			File.Copy(Path.Combine(site.Root, "variants", lo, "changes.log"), Path.Combine(site.Root, "out" + lo, "changes.log"));
+			b.Get("variants.aspx?title=../out" + lo + "&action=showvariants");
+			Assert.DoesNotContain("<tr>", b.Html);
 		}
 
 		[Fact]
@@ -75,10 +79,13 @@ namespace testEditor.Tests
 		}
 
 		[Fact]
-		public void ExportSendsTheLatestVersionZip()
+		public void ExportSendsTheLatestVersionZipOrSaysItIsMissing()
 		{
 			var b = site.NewBrowser();
 			string lo = Import(b);
+			b.Get("variants.aspx?title=" + lo + "&action=showvariants");
+			b.Click("ucToolbar$BtnExport");
+			Assert.Contains("could not be found", b.Html);
 			Save(b, lo, "edited", "RadioBtnMinor");
 			b.Get("LOedit.aspx?title=" + lo + "&action=view");
 			b.Click("ucToolbar$BtnExport");
