@@ -270,7 +270,7 @@ namespace testEditor
             string oldPlace = serverRoot + currLink.Replace("/", "\\");
             string newPlace = serverRoot + copyPath.Replace("/", "\\") + currLink.Substring(currLink.LastIndexOf("/") + 1);
             //copy only files that lie inside the user files folder
-            if (Path.GetFullPath(oldPlace).StartsWith(Path.GetFullPath(serverRoot + ConfigurationSettings.AppSettings["FCKeditor:UserFilesPath"].Replace("/", "\\")), StringComparison.OrdinalIgnoreCase))
+            if (utilities.isInsideFolder(Path.GetFullPath(serverRoot + ConfigurationSettings.AppSettings["FCKeditor:UserFilesPath"].Replace("/", "\\")), oldPlace))
                 File.Copy(oldPlace, newPlace, true);
         }
 

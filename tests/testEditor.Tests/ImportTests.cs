@@ -10,7 +10,7 @@ namespace testEditor.Tests
 		readonly Site site;
 		public ImportTests(Site site) { this.site = site; }
 
-		const string Aspx = "<%@ Page Language=\"C#\" %><%= 6*7 %>";
+		internal const string Aspx = "<%@ Page Language=\"C#\" %><%= 6*7 %>";
 
 		static byte[] Lo() => Site.Zip(("index.htm", "<html><body><img src=\"pics/a.gif\"></body></html>"),
 			("pics/a.gif", "GIF89a"), ("sub/page.htm", "<p>sub</p>"), ("page.aspx", Aspx));

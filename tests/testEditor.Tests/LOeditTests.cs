@@ -62,14 +62,13 @@ namespace testEditor.Tests
 		public void ViewVersionUnzipsItIntoTemlo()
 		{
 			var b = site.NewBrowser();
-			const string aspx = "<%@ Page Language=\"C#\" %><%= 6*7 %>";
-			string lo = Import(b, ("index.htm", Page), ("page.aspx", aspx));
+			string lo = Import(b, ("index.htm", Page), ("page.aspx", ImportTests.Aspx));
 			File.WriteAllText(Lo(lo, "index.htm"), "changed");
 			b.Get("LOedit.aspx?title=" + lo + "&action=view&var=1");
 			Assert.Contains("src=\"/variants/" + lo + "/templo/" + lo + "_v1/index.htm\"", b.Html);
 			Assert.Equal(Page, File.ReadAllText(Path.Combine(site.Root, "variants", lo, "templo", lo + "_v1", "index.htm")));
 			b.Get("variants/" + lo + "/templo/" + lo + "_v1/page.aspx");
-			Assert.Equal(aspx, b.Html);
+			Assert.Equal(ImportTests.Aspx, b.Html);
 		}
 
 		[Fact]
