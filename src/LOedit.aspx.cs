@@ -268,7 +268,7 @@ namespace testEditor
 
 					Trace.Write("Button Save click:","save ending...");
 					//refreshing the page to show the updated page
-					Response.Redirect("LOedit.aspx?title=" + Request["title"] + "&action=view");
+					Response.Redirect("LOedit.aspx?title=" + Server.UrlEncode(Request["title"]) + "&action=view");
 				}
 		}
 		
@@ -686,7 +686,7 @@ namespace testEditor
 			   File.Exists(lockfile))
 				File.Delete(lockfile);
 			
-			Response.Redirect("LOedit.aspx?title=" + Request["title"] + "&action=view");
+			Response.Redirect("LOedit.aspx?title=" + Server.UrlEncode(Request["title"]) + "&action=view");
 		}
 
 		private void saveAsOldVariant(string loname)

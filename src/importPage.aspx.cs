@@ -99,7 +99,7 @@ namespace testEditor
                         lblNotif.Text = "The file has been uploaded";
 
                         // display link on successful upload
-                        HLtoFile.NavigateUrl = "LOedit.aspx?title=" + loName + "&action=view";
+                        HLtoFile.NavigateUrl = "LOedit.aspx?title=" + Server.UrlEncode(loName) + "&action=view";
                         HLtoFile.Visible = true;
                     }
                     catch (Exception exp)
@@ -116,52 +116,52 @@ namespace testEditor
 
         private void UnzipPackage(string zipPath)
         {
-            ZipInputStream s = new ZipInputStream(File.OpenRead(zipPath));
-            string baseDir = Path.GetFullPath(zipPath.Substring(0, zipPath.LastIndexOf("\\")));
-            string basePrefix = baseDir.EndsWith(Path.DirectorySeparatorChar.ToString()) ? baseDir : baseDir + Path.DirectorySeparatorChar;
-            ZipEntry entry;
-            while ((entry = s.GetNextEntry()) != null)
+            using (ZipInputStream s = new ZipInputStream(File.OpenRead(zipPath)))
             {
-                string directoryName = Path.GetDirectoryName(entry.Name);
-                string fileName = Path.GetFileName(entry.Name);
-                if (fileName != String.Empty)
+                string baseDir = Path.GetFullPath(zipPath.Substring(0, zipPath.LastIndexOf("\\")));
+                string basePrefix = baseDir.EndsWith(Path.DirectorySeparatorChar.ToString()) ? baseDir : baseDir + Path.DirectorySeparatorChar;
+                ZipEntry entry;
+                while ((entry = s.GetNextEntry()) != null)
                 {
-                    string targetPath = Path.GetFullPath(Path.Combine(baseDir, entry.Name));
-                    if (!targetPath.StartsWith(basePrefix, StringComparison.OrdinalIgnoreCase))
-                        continue;
-
-                    string unZipDest = "";
-                    if (directoryName != "")
+                    string directoryName = Path.GetDirectoryName(entry.Name);
+                    string fileName = Path.GetFileName(entry.Name);
+                    if (fileName != String.Empty)
                     {
-                        string dir = zipPath.Substring(0, zipPath.LastIndexOf("\\")) + "\\" + directoryName;
-                        if (!Directory.Exists(dir))
-                            Directory.CreateDirectory(dir);
-                        unZipDest = dir + "\\" +fileName;
-                    }
-                    else
-                        unZipDest = zipPath.Substring(0, zipPath.LastIndexOf("\\")) + "\\" + fileName;
+                        string targetPath = Path.GetFullPath(Path.Combine(baseDir, entry.Name));
+                        if (!targetPath.StartsWith(basePrefix, StringComparison.OrdinalIgnoreCase))
+                            continue;
 
-                    FileStream streamWriter = File.Create(unZipDest);
-
-                    int size = 2048;
-                    byte[] data = new byte[2048];
-                    while (true)
-                    {
-                        size = s.Read(data, 0, data.Length);
-                        if (size > 0)
+                        string unZipDest = "";
+                        if (directoryName != "")
                         {
-                            streamWriter.Write(data, 0, size);
+                            string dir = zipPath.Substring(0, zipPath.LastIndexOf("\\")) + "\\" + directoryName;
+                            if (!Directory.Exists(dir))
+                                Directory.CreateDirectory(dir);
+                            unZipDest = dir + "\\" +fileName;
                         }
                         else
+                            unZipDest = zipPath.Substring(0, zipPath.LastIndexOf("\\")) + "\\" + fileName;
+
+                        using (FileStream streamWriter = File.Create(unZipDest))
                         {
-                            break;
+                            int size = 2048;
+                            byte[] data = new byte[2048];
+                            while (true)
+                            {
+                                size = s.Read(data, 0, data.Length);
+                                if (size > 0)
+                                {
+                                    streamWriter.Write(data, 0, size);
+                                }
+                                else
+                                {
+                                    break;
+                                }
+                            }
                         }
                     }
-
-                    streamWriter.Close();
                 }
             }
-            s.Close();
         }
 
         private void MoveZipFile(string zipFile, string loDirName)

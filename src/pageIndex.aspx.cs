@@ -61,7 +61,7 @@ namespace testEditor
 					   !subfolder.ToLower().Equals("image") &&
 					   !subfolder.ToLower().Equals("file"))
 					{
-						lblIndex.Text += "<tr><td class=\"tdnoborder\"><a href=\"LOedit.aspx?title=" + HttpUtility.HtmlEncode(subfolder) + "&action=view\">" + HttpUtility.HtmlEncode(subfolder) + "</a></td></tr>";
+						lblIndex.Text += "<tr><td class=\"tdnoborder\"><a href=\"LOedit.aspx?title=" + HttpUtility.UrlEncode(subfolder) + "&action=view\">" + HttpUtility.HtmlEncode(subfolder) + "</a></td></tr>";
 					}
 				}
 				lblIndex.Text += "</table>";

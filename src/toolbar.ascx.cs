@@ -89,9 +89,9 @@ namespace testEditor
             }
 
             if (Request["var"] != null)
-                Response.Redirect("LOedit.aspx?title=" + title + "&action=edit&var=" + Request["var"].ToString());
+                Response.Redirect("LOedit.aspx?title=" + Server.UrlEncode(title) + "&action=edit&var=" + Request["var"].ToString());
             else
-                Response.Redirect("LOedit.aspx?title=" + title + "&action=edit");
+                Response.Redirect("LOedit.aspx?title=" + Server.UrlEncode(title) + "&action=edit");
         }
 
         private void BtnView_Click(object sender, System.EventArgs e)
@@ -107,9 +107,9 @@ namespace testEditor
                 return;
             }
             if (Request["var"] != null)
-                Response.Redirect("LOedit.aspx?title=" + title + "&action=view&var=" + Request["var"].ToString());
+                Response.Redirect("LOedit.aspx?title=" + Server.UrlEncode(title) + "&action=view&var=" + Request["var"].ToString());
             else
-                Response.Redirect("LOedit.aspx?title=" + title + "&action=view");
+                Response.Redirect("LOedit.aspx?title=" + Server.UrlEncode(title) + "&action=view");
         }
 
         private void BtnNew_Click(object sender, System.EventArgs e)
@@ -130,7 +130,7 @@ namespace testEditor
                 Response.Write("This page is timed out, please select your learning object agian");
                 return;
             }
-            Response.Redirect("variants.aspx?title=" + title + "&action=showvariants");
+            Response.Redirect("variants.aspx?title=" + Server.UrlEncode(title) + "&action=showvariants");
         }
 
         //导出压缩文件给客户

@@ -17,44 +17,44 @@ namespace testEditor
         public static void unzipLOPackage(string zipfile, string unzipPath)
         {
             string rootPath = Path.GetFullPath(unzipPath + "\\");
-            ZipInputStream s = new ZipInputStream(File.OpenRead(zipfile));
-
-            ZipEntry entry;
-            while ((entry = s.GetNextEntry()) != null)
+            using (ZipInputStream s = new ZipInputStream(File.OpenRead(zipfile)))
             {
-                string directoryName = Path.GetDirectoryName(entry.Name);
-                string fileName = Path.GetFileName(entry.Name);
-                if (fileName != String.Empty)
+                ZipEntry entry;
+                while ((entry = s.GetNextEntry()) != null)
                 {
-                    string targetPath = directoryName != "" ? unzipPath + "\\" + directoryName + "\\" + fileName : unzipPath + "\\" + fileName;
-                    if (!isInsideFolder(rootPath, targetPath))
-                        continue;
-                    string newPath = "";
-                    if (directoryName != "")
+                    string directoryName = Path.GetDirectoryName(entry.Name);
+                    string fileName = Path.GetFileName(entry.Name);
+                    if (fileName != String.Empty)
                     {
-                        string tempPath = unzipPath + "\\" + directoryName;
-                        if (!Directory.Exists(tempPath))
-                        { Directory.CreateDirectory(tempPath); }
-                        newPath = tempPath + "\\" + fileName;
-                    }
-                    else
-                        newPath = unzipPath + "\\" + fileName;
-                    FileStream streamWriter = File.Create(newPath);
-                
-                    int size = 2048;
-                    byte[] data = new byte[2048];
-                    while (true)
-                    {
-                        size = s.Read(data, 0, data.Length);
-                        if (size > 0)
-                            streamWriter.Write(data, 0, size);
+                        string targetPath = directoryName != "" ? unzipPath + "\\" + directoryName + "\\" + fileName : unzipPath + "\\" + fileName;
+                        if (!isInsideFolder(rootPath, targetPath))
+                            continue;
+                        string newPath = "";
+                        if (directoryName != "")
+                        {
+                            string tempPath = unzipPath + "\\" + directoryName;
+                            if (!Directory.Exists(tempPath))
+                            { Directory.CreateDirectory(tempPath); }
+                            newPath = tempPath + "\\" + fileName;
+                        }
                         else
-                            break;
+                            newPath = unzipPath + "\\" + fileName;
+                        using (FileStream streamWriter = File.Create(newPath))
+                        {
+                            int size = 2048;
+                            byte[] data = new byte[2048];
+                            while (true)
+                            {
+                                size = s.Read(data, 0, data.Length);
+                                if (size > 0)
+                                    streamWriter.Write(data, 0, size);
+                                else
+                                    break;
+                            }
+                        }
                     }
-                    streamWriter.Close();
                 }
             }
-            s.Close();
         }
 
         internal static bool isInsideFolder(string rootPath, string targetPath)

@@ -75,7 +75,7 @@ namespace testEditor
                     DateTime ld = DateTime.Parse(linearr[0],culture);
                     string datestr = ld.Day.ToString() + "/" + ld.Month.ToString() + "/" + ld.Year.ToString() + " " + ld.ToShortTimeString();
                     
-                    divVariantList.InnerHtml = divVariantList.InnerHtml + "<tr><td>" + datestr + "</td><td><a href=\"LOedit.aspx?title=" + HttpUtility.HtmlEncode(linearr[1]) + "&action=view&var=" + linearr[2] + "\">" + HttpUtility.HtmlEncode(linearr[1]) + "</a></td><td>"  + HttpUtility.HtmlEncode(linearr[3]) + "</td><td>";
+                    divVariantList.InnerHtml = divVariantList.InnerHtml + "<tr><td>" + datestr + "</td><td><a href=\"LOedit.aspx?title=" + HttpUtility.UrlEncode(linearr[1]) + "&action=view&var=" + linearr[2] + "\">" + HttpUtility.HtmlEncode(linearr[1]) + "</a></td><td>"  + HttpUtility.HtmlEncode(linearr[3]) + "</td><td>";
                     if (linearr[4].ToLower().Equals("noa"))
                         divVariantList.InnerHtml = divVariantList.InnerHtml + "</td></tr>";
                     else
