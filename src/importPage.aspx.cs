@@ -33,7 +33,7 @@ namespace testEditor
         protected override void OnInit(EventArgs e)
         {
             //
-            // CODEGEN: This call is required by the ASP.NET Web Form DesIgner.
+            // CODEGEN: This call is required by the ASP.NET Web Form Designer.
             //
             InitializeComponent();
             base.OnInit(e);
