@@ -65,11 +65,11 @@ namespace testEditor
                 for (int i=lines.Count-1; i>=0; i--)
                 {      
                     string[] linearr = lines[i].ToString().Split(splitter);
-                    string istest;
+                    string currentLabel;
                     if (i==lines.Count-1)
-		                      istest = "(current version)";
+		                      currentLabel = "(current version)";
 	                else
-		                      istest = "";
+		                      currentLabel = "";
 
                     IFormatProvider culture = new CultureInfo("en-US",true);
                     DateTime ld = DateTime.Parse(linearr[0],culture);
@@ -79,7 +79,7 @@ namespace testEditor
                     if (linearr[4].ToLower().Equals("noa"))
                         divVariantList.InnerHtml = divVariantList.InnerHtml + "</td></tr>";
                     else
-                        divVariantList.InnerHtml = divVariantList.InnerHtml  + HttpUtility.HtmlEncode(linearr[4]) + " changes " + istest + "</td></tr>";
+                        divVariantList.InnerHtml = divVariantList.InnerHtml  + HttpUtility.HtmlEncode(linearr[4]) + " changes " + currentLabel + "</td></tr>";
 
                 }
                 divVariantList.InnerHtml = divVariantList.InnerHtml + "</table>";
