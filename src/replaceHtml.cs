@@ -520,22 +520,20 @@ namespace testEditor
         }
 
         /// <summary>
-        /// 未知功能
+        /// 以pth为appPath,返回其下test文件夹的路径
         /// </summary>
         public static string getNewText(string pth)
         {
             appPath = pth;
-            string res = changeTxt();
-            return res;
+            return changeTxt();
         }
 
         /// <summary>
-        /// 未知功能
+        /// 返回appPath下test文件夹的路径
         /// </summary>
         private static string changeTxt()
         {
-            string s = appPath + @"/test/";
-            return s;
+            return appPath + @"/test/";
         }
     }
 }
